@@ -113,7 +113,7 @@ public class Grid : MonoBehaviour {
 		}
 	}
 
-	void SaveSettings() {
+	public void SaveSettings() {
 		PlayerPrefs.SetInt ("soundEnabled", System.Convert.ToInt32 (soundEnabled));
 		PlayerPrefs.SetInt ("musicEnabled", System.Convert.ToInt32 (musicEnabled));
 		PlayerPrefs.Save ();
@@ -305,6 +305,7 @@ public class Grid : MonoBehaviour {
 		winObject.gameObject.SetActive(false);
 		loseObject.gameObject.SetActive(false);
 		score = 0;
+		scoreGUItext.text = score.ToString();
 		Clear ();
 		AddRandom2s(2);
 		gameState = GameState.Running;
