@@ -148,7 +148,7 @@ public class Block : MonoBehaviour
 		if(isSpawning){
 			
 			isSpawning = false;
-			transform.localScale = Vector3.one;
+			transform.localScale = initialScale;
 		}
 		// A second upgrade mid-animation compounds the target by another factor of 1.075 rather
 		// than restarting from the current scale.
