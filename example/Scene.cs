@@ -117,8 +117,9 @@ public class Scene {
 	/// </summary>
 	static Transform EndText(string name) {
 		GameObject end = new GameObject(name);
-		Child(Child(end.transform, "WinFore").transform, "WinBack").AddComponent<TextMesh>();
-		end.transform.FindChild("WinFore").gameObject.AddComponent<TextMesh>();
+		GameObject fore = Child(end.transform, "WinFore");
+		fore.AddComponent<TextMesh>();
+		Child(fore.transform, "WinBack").AddComponent<TextMesh>();
 		end.SetActive(false);
 		return end.transform;
 	}
