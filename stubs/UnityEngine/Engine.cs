@@ -67,7 +67,7 @@ namespace UnityEngine {
 			Input.EndFrame();
 			GUI.click = null;
 			if (quitting && running) {
-				Send(Behaviours(Active()), "OnApplicationQuit");
+				Send(Active(), "OnApplicationQuit");
 				PlayerPrefs.Save();
 				running = false;
 			}
@@ -114,11 +114,7 @@ namespace UnityEngine {
 		}
 
 		internal static void Send(IEnumerable<GameObject> objects, string message) {
-			Send(Behaviours(objects), message);
-		}
-
-		static void Send(List<MonoBehaviour> behaviours, string message) {
-			foreach (MonoBehaviour b in behaviours)
+			foreach (MonoBehaviour b in Behaviours(objects))
 				Send(b, message);
 		}
 
