@@ -217,7 +217,9 @@ public class Block : MonoBehaviour
 		SetStyle(rank);
 	}
 	public void SetStyle(int rank){
-		transform.localScale = BlockScale (rank);
+		// The spawn and upgrade animations take the block to its rank's scale themselves.
+		if(!isSpawning && !isUpgrading)
+			transform.localScale = BlockScale (rank);
 		renderer.material.color = blockColorLookup.Get(rank);
 		textObj.color = TextColor(rank);
 	}

@@ -23,7 +23,7 @@ public class BlockTextSize : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if(Input.GetKeyDown(KeyCode.I) && value < int.MaxValue){
+		if(Input.GetKeyDown(KeyCode.I) && value < int.MaxValue/2){
 			ChangeValue(value = value*2);
 		}
 		if(Input.GetKeyDown(KeyCode.K) && value > 2){

@@ -104,8 +104,8 @@ public class Grid : MonoBehaviour {
 			int val = System.Convert.ToInt32(values[i]);
 			// Values are read in row-major order, matching SerializeStandardGrid. For example,
 			// index 6 maps to x=2, y=1.
-			int x = i % 4;
-			int y = i / 4;
+			int x = i % gridWidth;
+			int y = i / gridWidth;
 			// Zeros mark empty cells, so they create no block.
 			if (val > 0) {
 				Add (x, y, val);
@@ -120,10 +120,10 @@ public class Grid : MonoBehaviour {
 	}
 	
 	void LoadSettings() {
-		// A missing key reads as 0, so sound and music stay off until SaveSettings has stored
+		// A missing key keeps the default, so sound and music stay on until SaveSettings has stored
 		// them.
-		soundEnabled = PlayerPrefs.GetInt("soundEnabled") == 0 ? false : true;
-		musicEnabled = PlayerPrefs.GetInt("musicEnabled") == 0 ? false : true;
+		soundEnabled = PlayerPrefs.GetInt("soundEnabled", System.Convert.ToInt32 (soundEnabled)) == 0 ? false : true;
+		musicEnabled = PlayerPrefs.GetInt("musicEnabled", System.Convert.ToInt32 (musicEnabled)) == 0 ? false : true;
 	}
 
 	/// <summary>
@@ -259,6 +259,8 @@ public class Grid : MonoBehaviour {
 	/// slide into them, so each tile moves only once per swipe.
 	/// </summary>
 	public void Swipe(SwipeDir dir) {
+		foreach (GridCell cell in grid)
+			cell.merged = false;
 		switch (dir) {
 		case SwipeDir.Down:
 			for (int j=gridHeight -1 ; j >=0; j--) {
@@ -289,12 +291,12 @@ public class Grid : MonoBehaviour {
 			}
 			break;
 		}
-		// A new 2 is added only when something moved. If no cell is free for it, the game ends,
-		// and the move check then runs again on the board with the new tile.
+		// A new 2 is added only when something moved. If no cell is free for it, the game ends.
+		// Unless the move won, the move check then runs again on the board with the new tile.
 		if (HasMoves()) {
 			if (moved && !AddRandom2s(1))
 					EndGame();
-			if (!HasMoves())
+			if (gameState == GameState.Running && !HasMoves())
 				EndGame ();
 		} else {
 			EndGame();
@@ -435,8 +437,8 @@ public class Grid : MonoBehaviour {
 
 	/// <summary>
 	/// The method scans from the cell toward the swipe edge to the first occupied cell. If the
-	/// values match, the tiles merge. Otherwise the tile stops next to the occupied cell, or stays
-	/// put if it is already adjacent.
+	/// values match and that cell was not merged this swipe, the tiles merge. Otherwise the tile
+	/// stops next to the occupied cell, or stays put if it is already adjacent.
 	/// </summary>
 	void Resolve (int x, int y, SwipeDir dir) {
 		if (grid[x,y].IsEmpty())
@@ -452,7 +454,7 @@ public class Grid : MonoBehaviour {
 				Move (x, y, x, 0, false);
 				break;
 			}
-			if (grid [x, y].value == grid [x, target].value)
+			if (grid [x, y].value == grid [x, target].value && !grid [x, target].merged)
 				Move (x, y, x, target, true);
 			else if (target+1 != y)
 				Move (x, y, x, target+1, false);
@@ -465,7 +467,7 @@ public class Grid : MonoBehaviour {
 				Move (x, y, x, gridHeight-1, false);
 				break;
 			}
-			if (grid [x, y].value == grid [x, target].value)
+			if (grid [x, y].value == grid [x, target].value && !grid [x, target].merged)
 				Move (x, y, x, target, true);
 			else if (target-1 != y)
 				Move (x, y, x, target-1, false);
@@ -478,7 +480,7 @@ public class Grid : MonoBehaviour {
 				Move (x, y, 0, y, false);
 				break;
 			}
-			if (grid [x, y].value == grid [target, y].value)
+			if (grid [x, y].value == grid [target, y].value && !grid [target, y].merged)
 				Move (x, y, target, y, true);
 			else if (target+1 !=x)
 				Move (x, y, target+1, y, false);
@@ -491,7 +493,7 @@ public class Grid : MonoBehaviour {
 				Move (x, y, gridWidth - 1, y, false);
 				break;
 			}
-			if (grid [x, y].value == grid [target, y].value)
+			if (grid [x, y].value == grid [target, y].value && !grid [target, y].merged)
 				Move (x, y, target, y, true);
 			else if (target-1 !=x)
 				Move (x, y, target-1, y, false);

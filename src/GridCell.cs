@@ -7,6 +7,8 @@ public class GridCell {
 	public Grid parentGrid;
 	public int value = 0;
 	public Block block;
+	// Set when a merge makes this cell's value; Grid clears it before each swipe.
+	public bool merged = false;
 
 	public bool IsEmpty() {
 		return value == 0;
@@ -22,6 +24,7 @@ public class GridCell {
 
 	public void Upgrade() {
 		value *= 2;
+		merged = true;
 		block.Upgrade(value);
 	}
 

@@ -175,7 +175,8 @@ namespace UnityEngine {
 
 	/// <summary>
 	/// Ints and strings kept in the file that UNITY_PLAYERPREFS names (PlayerPrefs.txt in the working
-	/// folder by default), one "int|string TAB key TAB value" a line. A missing key reads 0 or empty.
+	/// folder by default), one "int|string TAB key TAB value" a line. A missing key reads the default
+	/// given, 0 or empty.
 	/// </summary>
 	public static class PlayerPrefs {
 		static Dictionary<string, int> ints;
@@ -205,11 +206,10 @@ namespace UnityEngine {
 			}
 		}
 
-		public static int GetInt(string key) {
+		public static int GetInt(string key, int defaultValue = 0) {
 			Read();
 			int value;
-			ints.TryGetValue(key, out value);
-			return value;
+			return ints.TryGetValue(key, out value) ? value : defaultValue;
 		}
 
 		public static string GetString(string key) {
