@@ -174,8 +174,7 @@ public class Block : MonoBehaviour
 	
 	public Color TextColor(int rank){
 		if(LookupBlockColor){
-			Color lookupColor = textColorLookup.Get(rank);
-			return lookupColor;	
+			return textColorLookup.Get(rank);
 		}
 		else{
 			if(rank == 1){
@@ -183,23 +182,19 @@ public class Block : MonoBehaviour
 			}
 			else{
 				Color bColor = BlockColor(rank-1);
-				Color oldTextColor = textObj.color;
-				Color newText = new Color(1.0f-bColor.r+(((float)rank)*0.03f),bColor.g,1.0f-bColor.b*Mathf.Pow(0.8f,rank-1));
-				return newText;	
+				return new Color(1.0f-bColor.r+(rank*0.03f),bColor.g,1.0f-bColor.b*Mathf.Pow(0.8f,rank-1));
 			}
 		}
 	}
 	
 	public Color BlockColor(int rank){
 		if(LookupBlockColor){
-			Color lookupColor = blockColorLookup.Get(rank);
-			return lookupColor;
+			return blockColorLookup.Get(rank);
 		}else{
 			if(rank == 1){
 				return defaultColor;
 			}
 			else{
-				Color returnColor = this.renderer.material.color;
 				return new Color(defaultColor.r,defaultColor.g*Mathf.Pow (1.15f,rank-1),defaultColor.b*Mathf.Pow(1.1f,rank-1));
 			}
 		}

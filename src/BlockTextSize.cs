@@ -24,7 +24,7 @@ public class BlockTextSize : MonoBehaviour
 	void Update ()
 	{
 		if(Input.GetKeyDown(KeyCode.I) && value < int.MaxValue/2){
-			ChangeValue(value = value*2);
+			ChangeValue(value*2);
 		}
 		if(Input.GetKeyDown(KeyCode.K) && value > 2){
 			ChangeValue(value/2);

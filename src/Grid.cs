@@ -52,7 +52,6 @@ public class Grid : MonoBehaviour {
 	public Canvas optionsTempHack;
 
 	void Awake() {
-		audioSource = GetComponent<AudioSource>();
 		AudioSource[] audioSources = GetComponents<AudioSource>();
 		musicSource = audioSources[1];
 		audioSource = audioSources[0];

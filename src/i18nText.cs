@@ -12,7 +12,6 @@ public class i18nText:MonoBehaviour,Translatable{
 	void Start(){
 		text = transform.GetComponent<Text>();
 		I18NManager.Register(this);
-		text = transform.GetComponent<Text>();
 		SetLanguage(I18NManager.instance.CurrentLanguage);
 	}
 	void Awake(){
