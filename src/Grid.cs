@@ -180,15 +180,15 @@ public class Grid : MonoBehaviour {
 	}
 
 
-	private void AndroidSwiper(SwipeFourWay.SwipeDirection obj) {
+	private void AndroidSwiper(SwipeFourWay.SwipeDirection direction) {
 		if (gameState == GameState.Running) {
-			if (obj == SwipeFourWay.SwipeDirection.Up)
+			if (direction == SwipeFourWay.SwipeDirection.Up)
 				Swipe(SwipeDir.Up);
-			if (obj == SwipeFourWay.SwipeDirection.Down)
+			if (direction == SwipeFourWay.SwipeDirection.Down)
 				Swipe(SwipeDir.Down);
-			if (obj == SwipeFourWay.SwipeDirection.Left)
+			if (direction == SwipeFourWay.SwipeDirection.Left)
 				Swipe(SwipeDir.Left);
-			if (obj == SwipeFourWay.SwipeDirection.Right)
+			if (direction == SwipeFourWay.SwipeDirection.Right)
 				Swipe(SwipeDir.Right);
 		}
 	}
@@ -639,13 +639,13 @@ public class Grid : MonoBehaviour {
 				int backup = GUI.skin.button.fontSize;
 				GUI.skin.button.fontSize = 24;
 				GUIContent soundToggleContent = new GUIContent(" " + Strings.Get[Strings.id.Sound]);
-				Vector2 textSize = GUI.skin.toggle.CalcSize(soundToggleContent);
-				if (GUI.Toggle(new Rect(Screen.width / 2 - (textSize.x + 24) / 2, Screen.height / 2 - 168, textSize.x + 24, textSize.y), soundEnabled, new GUIContent(" " + Strings.Get[Strings.id.Sound])) != soundEnabled) {
+				Vector2 soundToggleSize = GUI.skin.toggle.CalcSize(soundToggleContent);
+				if (GUI.Toggle(new Rect(Screen.width / 2 - (soundToggleSize.x + 24) / 2, Screen.height / 2 - 168, soundToggleSize.x + 24, soundToggleSize.y), soundEnabled, new GUIContent(" " + Strings.Get[Strings.id.Sound])) != soundEnabled) {
 					soundEnabled = !soundEnabled;
 				}
 				GUIContent musicToggleContent = new GUIContent(" " + Strings.Get[Strings.id.Music]);
-				Vector2 textSize2 = GUI.skin.toggle.CalcSize(musicToggleContent);
-				if (GUI.Toggle(new Rect(Screen.width / 2 - (textSize2.x + 24) / 2, Screen.height / 2 - 84, textSize2.x + 24, textSize2.y), musicEnabled, new GUIContent(" " + Strings.Get[Strings.id.Music])) != musicEnabled) {
+				Vector2 musicToggleSize = GUI.skin.toggle.CalcSize(musicToggleContent);
+				if (GUI.Toggle(new Rect(Screen.width / 2 - (musicToggleSize.x + 24) / 2, Screen.height / 2 - 84, musicToggleSize.x + 24, musicToggleSize.y), musicEnabled, new GUIContent(" " + Strings.Get[Strings.id.Music])) != musicEnabled) {
 					if (musicEnabled) {
 						musicEnabled = false;
 						if (musicSource.isPlaying)
@@ -655,7 +655,7 @@ public class Grid : MonoBehaviour {
 						musicSource.Play ();	
 					}
 				}
-				if (GUI.Button(new Rect(Screen.width / 2 - 32 + 96, Screen.height / 2 - 32 + 48, 64, 64), arrowRight)) {
+				if (GUI.Button(new Rect(Screen.width / 2 - arrowButtonSize / 2 + 96, Screen.height / 2 - arrowButtonSize / 2 + 48, arrowButtonSize, arrowButtonSize), arrowRight)) {
 					// Moves to the next stock theme, wrapping from the last theme back to the
 					// first.
 					int themeCycler = Theme.StockThemes.IndexOf(GetCurrentTheme());
@@ -664,7 +664,7 @@ public class Grid : MonoBehaviour {
 						themeCycler = 0;
 					LoadTheme(Theme.StockThemes[themeCycler]);
 				}
-				if (GUI.Button(new Rect(Screen.width / 2 - 32 - 96, Screen.height / 2 - 32 + 48, 64, 64), arrowLeft)) {
+				if (GUI.Button(new Rect(Screen.width / 2 - arrowButtonSize / 2 - 96, Screen.height / 2 - arrowButtonSize / 2 + 48, arrowButtonSize, arrowButtonSize), arrowLeft)) {
 					// Moves to the previous stock theme, wrapping from the first theme to the
 					// last.
 					int themeCycler = Theme.StockThemes.IndexOf(GetCurrentTheme());
@@ -673,7 +673,7 @@ public class Grid : MonoBehaviour {
 						themeCycler = Theme.StockThemes.Count - 1;
 					LoadTheme(Theme.StockThemes[themeCycler]);
 				}
-				int backup2 = GUI.skin.label.fontSize;
+				int labelFontSizeBackup = GUI.skin.label.fontSize;
 				GUI.skin.label.fontSize = 20;
 				GUIContent themeSelector = new GUIContent(Strings.Get[Strings.id.ChooseTheme]);
 				Vector2 themeSelectorSize = GUI.skin.label.CalcSize(themeSelector);
@@ -681,7 +681,7 @@ public class Grid : MonoBehaviour {
 				GUIContent theName = new GUIContent(GetCurrentTheme().name);
 				Vector2 themeNameSize = GUI.skin.label.CalcSize(theName);
 				GUI.Label (new Rect(Screen.width / 2 - themeNameSize.x/2, Screen.height/2 - themeNameSize.y/2+48, themeNameSize.x, themeNameSize.y), GetCurrentTheme().name);
-				GUI.skin.label.fontSize = backup2;
+				GUI.skin.label.fontSize = labelFontSizeBackup;
 				// Settings are stored only when this button is pressed. Toggles changed in the
 				// menu stay in memory until then.
 				if (GUI.Button(new Rect(Screen.width / 2 - mainButtonWidth / 2, optionsRect.bottom - mainButtonHeight - 10, mainButtonWidth, mainButtonHeight),Strings.Get[Strings.id.SaveOptions])) {
